@@ -77,12 +77,12 @@ public static class SetupWebApplication
         builder.ApplicationBuilder.WebHost.ConfigureKestrel((context, serverOptions) =>
         {
             // Seulement les IP V4
-            var listenAddress = System.Net.IPAddress.Any;
+            var listenAddress = IPAddress.Any;
 
             // En dev uniquement localhost
             if (env.IsDevelopment())
             {
-                listenAddress = System.Net.IPAddress.Loopback;
+                listenAddress = IPAddress.Loopback;
             }
 
             if (webServerSettings.HttpPort > 0)
