@@ -115,10 +115,7 @@ public static class SetupWebApplication
 
         var applicationBuilder = builder.ApplicationBuilder;
 
-        SerilogStartupHelpers.SetupSerilog((SerilogFactory)builder.LoggerFactory, applicationBuilder.Services, applicationBuilder.Configuration, (configuration, defaultSink, minLevel) =>
-        {
-            additionnalLoggerConfiguration?.Invoke(configuration, defaultSink, minLevel);
-        });
+        SerilogStartupHelpers.SetupSerilog((SerilogFactory)builder.LoggerFactory, applicationBuilder.Services, applicationBuilder.Configuration, additionnalLoggerConfiguration);
 
         return builder;
     }
