@@ -155,7 +155,7 @@ public static class SetupWebApplication
         logger.LogInformation("Begin Setting Up Services");
 
         // Permet de configurer les services / Allow to setup services
-        registerServices?.Invoke(builder);
+        registerServices(builder);
 
         var servicesAfterCount = builder.ApplicationBuilder.Services.Count;
 
