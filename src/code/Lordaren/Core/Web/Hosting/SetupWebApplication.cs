@@ -106,9 +106,9 @@ public static class SetupWebApplication
     /// <summary>
     /// Add Serilog with sinks defined in the appsettings.
     /// </summary>
-    /// <param name="builder">The LoggerWebApplicationBuilder.</param>
+    /// <param name="builder">The LoggedWebApplicationBuilder.</param>
     /// <param name="additionnalLoggerConfiguration">Allow to add additionnal serilog configuration before building the logger.</param>
-    /// <returns>The builder for enumerate.</returns>
+    /// <returns>The builder, for chaining.</returns>
     public static LoggedWebApplicationBuilder AddSerilog(this LoggedWebApplicationBuilder builder, Action<LoggerConfiguration, SerilogSinks, LogEventLevel>? additionnalLoggerConfiguration)
     {
         ArgumentNullException.ThrowIfNull(builder);
